@@ -23,6 +23,9 @@ namespace TimeZoneByGPS.Tests
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
+			byte[] body = Encoding.UTF8.GetBytes(Answer);
+			byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nContent-Length: "
+				+ body.Length + "\r\nConnection: close\r\n\r\n");
 			var thread = new Thread(() =>
 			{
 				while (true)
@@ -32,11 +35,9 @@ namespace TimeZoneByGPS.Tests
 						NetworkStream stream = client.GetStream();
 						var request = new StringBuilder();
 						var buffer = new byte[4096];
-						while (!request.ToString().Contains("\r\n\r\n"))
-							request.Append(Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)));
-						byte[] body = Encoding.UTF8.GetBytes(Answer);
-						byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nContent-Length: "
-							+ body.Length + "\r\nConnection: close\r\n\r\n");
+						int read;
+						while (!request.ToString().Contains("\r\n\r\n") && (read = stream.Read(buffer, 0, buffer.Length)) > 0)
+							request.Append(Encoding.ASCII.GetString(buffer, 0, read));
 						stream.Write(head, 0, head.Length);
 						stream.Write(body, 0, body.Length);
 					}
