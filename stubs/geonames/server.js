@@ -57,7 +57,7 @@ function timezoneXml(zone) {
   const code = countryOfZone.get(zone) || "";
   return "<geonames>\n<timezone>\n" +
     `<countryCode>${code}</countryCode>\n` +
-    `<countryName>${code ? countryName.get(code) || "" : ""}</countryName>\n` +
+    `<countryName>${countryName.get(code) || ""}</countryName>\n` +
     `<timezoneId>${zone}</timezoneId>\n` +
     `<dstOffset>${hoursText(dstOffset)}</dstOffset>\n` +
     `<gmtOffset>${hoursText(gmtOffset)}</gmtOffset>\n` +
