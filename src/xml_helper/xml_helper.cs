@@ -45,9 +45,9 @@ namespace xml_helper
 				ret = tmpString2.Substring(0, startpos);
 				try
 				{
-					// Uses the current culture, so "1.5" parses differently where the decimal
-					// separator is a comma; any failure gives 0.
-					returnValue = Convert.ToDecimal(ret);
+					// The answer always uses a decimal point, whatever the current culture;
+					// any failure gives 0.
+					returnValue = Convert.ToDecimal(ret, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				catch(Exception)
 				{

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -101,6 +102,20 @@ namespace TimeZoneByGPS.Tests
 				((Button)form.Controls["btnGetTZ"]).PerformClick();
 
 				AssertFilledFromAnswer(form);
+
+				// The answer's decimal point still reads right where the decimal separator is a comma.
+				CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+				try
+				{
+					((Button)form.Controls["btnGetTZ"]).PerformClick();
+
+					AssertFilledFromAnswer(form);
+				}
+				finally
+				{
+					Thread.CurrentThread.CurrentCulture = culture;
+				}
 			}
 		}
 
