@@ -63,8 +63,7 @@ namespace xml_helper
 
 		
 		/// <summary>
-		/// Returns -1 when the tag is missing or the value is not a valid Int16, for example
-		/// "40000" or "abc".
+		/// Returns -1 when the tag is missing or the value is not a valid int, for example "abc".
 		/// </summary>
 		public static int getIntSetting (StringBuilder sb, string sField)
 		{
@@ -82,7 +81,7 @@ namespace xml_helper
 				string strField = tmpString2.Substring(0, startpos);
 				try
 				{
-					retIntValue = Convert.ToInt16(strField);
+					retIntValue = Convert.ToInt32(strField);
 				}
 				catch(Exception)
 				{

@@ -22,7 +22,7 @@ namespace TimeZoneByGPS.Tests
 		[Fact]
 		public void UnparsableOrOutOfRangeValuesGiveTheStatedDefaults()
 		{
-			var sb = new StringBuilder("<a>abc</a><small>123</small><big>40000</big><one>1</one><word>true</word>"
+			var sb = new StringBuilder("<a>abc</a><small>123</small><big>3000000000</big><one>1</one><word>true</word>"
 				+ "<time>no date</time>");
 
 			Assert.Equal(0m, Xml.getDecimalSetting(sb, "a"));
