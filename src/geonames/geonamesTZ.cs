@@ -108,8 +108,8 @@ namespace geonames
 		}
 
 		/// <summary>
-		/// Only one request is stored in _httpRequest; starting another before the first completes
-		/// replaces it, and the earlier callback then calls EndGetResponse on the wrong request.
+		/// Each request is handed to its own callback, so starting another before the first
+		/// completes leaves the earlier one to end on its own.
 		/// </summary>
 		public void startRequest(string lat, string lng)
 		{
@@ -127,7 +127,7 @@ namespace geonames
 				// BeginGetResponse.
 				_httpRequest.Timeout = 30000;
 
-				IAsyncResult responsefromServer = _httpRequest.BeginGetResponse( new AsyncCallback(ResponseReceivedHandler), null);
+				IAsyncResult responsefromServer = _httpRequest.BeginGetResponse( new AsyncCallback(ResponseReceivedHandler), _httpRequest);
 
 			}
 			catch(System.Net.WebException webEx)
@@ -154,7 +154,7 @@ namespace geonames
 			e.m_myEventArgumentdata = myTZfields;
 			try
 			{
-				System.Net.HttpWebResponse objResponse = (System.Net.HttpWebResponse)_httpRequest.EndGetResponse(result);
+				System.Net.HttpWebResponse objResponse = (System.Net.HttpWebResponse)((System.Net.HttpWebRequest)result.AsyncState).EndGetResponse(result);
 				Stream s = objResponse.GetResponseStream();
 				StreamReader streamInput = new StreamReader(s);
 				responseFromServer = streamInput.ReadToEnd();
