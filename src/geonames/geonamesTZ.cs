@@ -114,8 +114,7 @@ namespace geonames
 		public void startRequest(string lat, string lng)
 		{
 
-			string strReqString = "http://ws.geonames.org/" + this._webMethodName;
-			this._webServiceURI = strReqString;
+			this._webServiceURI = "http://ws.geonames.org/" + this._webMethodName;
 			
 			try 
 			{
@@ -127,7 +126,7 @@ namespace geonames
 				// BeginGetResponse.
 				_httpRequest.Timeout = 30000;
 
-				IAsyncResult responsefromServer = _httpRequest.BeginGetResponse( new AsyncCallback(ResponseReceivedHandler), _httpRequest);
+				_httpRequest.BeginGetResponse( new AsyncCallback(ResponseReceivedHandler), _httpRequest);
 
 			}
 			catch(System.Net.WebException webEx)
@@ -190,12 +189,12 @@ namespace geonames
 			catch(System.Net.WebException webEx)
 			{
 				e.m_myEventArgumentdata.DataIsValid=false;
-				e.m_myEventArgumentdata.strLastError=webEx.Message.ToString();
+				e.m_myEventArgumentdata.strLastError=webEx.Message;
 			}
 			catch(System.Exception ex)
 			{
 				e.m_myEventArgumentdata.DataIsValid=false;
-				e.m_myEventArgumentdata.strLastError=ex.Message.ToString();
+				e.m_myEventArgumentdata.strLastError=ex.Message;
 			}
 			finally
 			{
