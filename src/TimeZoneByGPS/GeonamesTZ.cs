@@ -16,8 +16,6 @@ namespace TimeZoneByGPS
 		{
 			this._webServiceURI = webServiceURI;
 			this._webMethodName = webMethodName;
-
-			string strReqString = this._webServiceURI + "/" + this._webMethodName;
 		}
 
 		/// <summary>
