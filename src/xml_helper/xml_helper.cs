@@ -34,7 +34,7 @@ namespace xml_helper
 			string str = sb.ToString();
 			string sStart = "<" + sField + ">";
 			int startpos = str.IndexOf(sStart);
-			string ret="";
+			string strField="";
 			decimal returnValue ;
 
 			if(startpos >= 0)
@@ -42,12 +42,12 @@ namespace xml_helper
 				string tmpString1 = str.Substring(startpos);
 				string tmpString2 =tmpString1.Remove(0, sStart.Length);
 				startpos = tmpString2.IndexOf("</");
-				ret = tmpString2.Substring(0, startpos);
+				strField = tmpString2.Substring(0, startpos);
 				try
 				{
 					// The answer always uses a decimal point, whatever the current culture;
 					// any failure gives 0.
-					returnValue = Convert.ToDecimal(ret, System.Globalization.CultureInfo.InvariantCulture);
+					returnValue = Convert.ToDecimal(strField, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				catch(Exception)
 				{
